@@ -26,7 +26,7 @@ namespace CreditCardReader2
         public PINLogin ()
 		{
 			InitializeComponent ();
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
 			var vm = new PinAuthViewModel();
 			BindingContext = vm;
         }
@@ -37,11 +37,14 @@ namespace CreditCardReader2
             return false;
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             base.OnAppearing();
             // Runs on every appearance, not only on first creation.
             DependencyService.Get<ICardReader>().SetColor();
+            // An enrolled fingerprint opens the lock as the right PIN does.
+            if (await ((PinAuthViewModel)BindingContext).AuthenticateFingerprintAsync())
+                Handle_Success(this, EventArgs.Empty);
         }
 
         private async void Handle_Success(object sender, EventArgs e)

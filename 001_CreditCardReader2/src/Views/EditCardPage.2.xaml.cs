@@ -340,7 +340,7 @@ namespace CreditCardReader2.Views
             buttonsLayout.Children.Add(saveButton);
 
             var discardButton = CreateActionButton("Discard", AccentColor, Color.FromHex("#250086DC"));
-            discardButton.SetBinding(Button.CommandProperty, "BackCommand");
+            discardButton.SetBinding(Button.CommandProperty, "CancelCommand");
             buttonsLayout.Children.Add(discardButton);
 
             formGrid.Children.Add(buttonsLayout);

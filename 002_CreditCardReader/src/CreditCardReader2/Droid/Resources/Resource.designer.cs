@@ -1,0 +1,13 @@
+// Android resource ids, as Xamarin.Android generates them from the files under Resources/.
+
+namespace CreditCardReader2.Droid
+{
+    public partial class Resource
+    {
+        public partial class Layout
+        {
+            public const int Tabbar = 0x7f030000;
+            public const int Toolbar = 0x7f030001;
+        }
+    }
+}

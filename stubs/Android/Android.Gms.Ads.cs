@@ -1,0 +1,44 @@
+// Stand-in for Android.Gms.Ads (Google Play Services Ads). No ad network is reached: the phone
+// records that the SDK was started and each ad request with its unit id.
+using Android.Content;
+using Android.Views;
+using AndroidStandIn;
+
+namespace Android.Gms.Ads
+{
+    public static class MobileAds
+    {
+        public static void Initialize(Context context)
+        {
+            Phone.MobileAdsStarted = true;
+        }
+    }
+
+    public class AdSize : Java.Lang.Object
+    {
+        public static readonly AdSize SmartBanner = new AdSize();
+    }
+
+    public class AdRequest : Java.Lang.Object
+    {
+        public class Builder : Java.Lang.Object
+        {
+            public AdRequest Build() => new AdRequest();
+        }
+    }
+
+    public class AdView : ViewGroup
+    {
+        public AdView(Context context) : base(context)
+        {
+        }
+
+        public AdSize AdSize { get; set; }
+        public string AdUnitId { get; set; }
+
+        public void LoadAd(AdRequest request)
+        {
+            Phone.AdRequests.Add(AdUnitId);
+        }
+    }
+}
