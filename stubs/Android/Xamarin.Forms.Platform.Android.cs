@@ -195,7 +195,14 @@ namespace Xamarin.Forms.Platform.Android
             application.ModalPushed += (sender, e) => Screen.ShowOver(e.Modal);
             application.ModalPopped += (sender, e) => Screen.Hide(e.Modal);
             if (application.MainPage is Shell shell)
-                shell.Navigated += (sender, e) => Screen.ShowMain(shell);
+            {
+                // A tab or a page pushed on it changes the state; the page it shows then appears.
+                shell.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(Shell.CurrentState) && Screen.Main != null)
+                        Screen.ShowMain(shell);
+                };
+            }
         }
 
         protected internal override void OnStart()

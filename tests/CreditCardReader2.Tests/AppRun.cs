@@ -66,7 +66,8 @@ namespace CreditCardReader2.Tests
         public void Tab(string title)
         {
             var shell = (Shell)Screen.Main;
-            shell.CurrentItem.CurrentItem = shell.CurrentItem.Items.Single(section => section.Title == title);
+            // As a tap on the tab bar does on Android.
+            ((IShellItemController)shell.CurrentItem).ProposeSection(shell.CurrentItem.Items.Single(section => section.Title == title));
         }
 
         public IEnumerable<T> All<T>(Element root = null) where T : Element

@@ -98,7 +98,9 @@ namespace CreditCardReader2.Services
         {
             var oldItem = cards.Where((Card arg) => arg.Number == id).FirstOrDefault();
             cards.Remove(oldItem);
-            settings.Transactions.RemoveAll(t => t.Card == id);
+            var transactions = settings.Transactions;
+            transactions.RemoveAll(t => t.Card == id);
+            settings.Transactions = transactions;
             settings.History = cards;
             await settings.SaveSettings();
             settings.RefreshSettings();
