@@ -1,6 +1,6 @@
 // Stand-in for the Plugin.Fingerprint package: a biometric sensor with no fingerprint enrolled,
-// so AuthenticateAsync answers NotAvailable, until a test or the host enrolls one and chooses
-// whether the next touch matches.
+// so AuthenticateAsync answers NotAvailable, until a test or the host enrolls one. Then the
+// prompt waits for a finger, which Touch puts on the sensor: the enrolled one or another.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -60,13 +60,14 @@ namespace Plugin.Fingerprint
             {
                 if (activityResolver?.Invoke() == null)
                     throw new InvalidOperationException("The current activity can not be resolved. Call SetCurrentActivityResolver in your Android project.");
-                var status = !Enrolled ? FingerprintAuthenticationResultStatus.NotAvailable
-                    : NextTouchMatches ? FingerprintAuthenticationResultStatus.Succeeded
-                    : FingerprintAuthenticationResultStatus.Failed;
-                return Task.FromResult(new FingerprintAuthenticationResult { Status = status });
+                if (!Enrolled)
+                    return Task.FromResult(new FingerprintAuthenticationResult { Status = FingerprintAuthenticationResultStatus.NotAvailable });
+                prompt = new TaskCompletionSource<FingerprintAuthenticationResult>();
+                return prompt.Task;
             }
         }
 
+        static TaskCompletionSource<FingerprintAuthenticationResult> prompt;
         static Func<Activity> activityResolver;
 
         public static IFingerprint Current { get; } = new SensorStandIn();
@@ -77,9 +78,14 @@ namespace Plugin.Fingerprint
         public static bool Enrolled { get; set; }
 
         /// <summary>
-        /// For the host or a test: whether the next finger on the sensor is the enrolled one.
+        /// For the host or a test: a finger on the sensor answers the open prompt, if any.
         /// </summary>
-        public static bool NextTouchMatches { get; set; }
+        public static void Touch(bool enrolledFinger)
+        {
+            var answered = prompt;
+            prompt = null;
+            answered?.SetResult(new FingerprintAuthenticationResult { Status = enrolledFinger ? FingerprintAuthenticationResultStatus.Succeeded : FingerprintAuthenticationResultStatus.Failed });
+        }
 
         public static void SetCurrentActivityResolver(Func<Activity> resolver)
         {

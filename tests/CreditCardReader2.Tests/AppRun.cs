@@ -103,8 +103,7 @@ namespace CreditCardReader2.Tests
         /// </summary>
         public void Toggle(string label)
         {
-            var row = (Layout<View>)All<Label>().Single(l => l.Text == label).Parent;
-            var toggle = row.Children.OfType<Switch>().Single();
+            var toggle = All<Label>().Where(l => l.Text == label).Select(l => ((Layout<View>)l.Parent).Children.OfType<Switch>().SingleOrDefault()).Single(s => s != null);
             toggle.IsToggled = !toggle.IsToggled;
         }
 
