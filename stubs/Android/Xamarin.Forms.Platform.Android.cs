@@ -211,9 +211,6 @@ namespace Xamarin.Forms.Platform.Android
             if (!started)
             {
                 started = true;
-                // The Shell's first tab is made as the activity starts, as its fragment is.
-                if (application.MainPage is Shell shell)
-                    ((IShellContentController)shell.CurrentItem.CurrentItem.CurrentItem).GetOrCreateContent();
                 application.SendStart();
             }
         }
