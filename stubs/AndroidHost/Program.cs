@@ -1,7 +1,7 @@
 // Stand-in for Android starting the app: creates MainActivity on the app's data folder, runs its
-// lifecycle as the system does and prints the stand-in screen as text. With --tap it holds a card
-// to the phone's NFC, delivering the intent Android would, then prints the screen and the stored
-// cards. The run ends as when the user leaves the app: paused (which saves) and destroyed.
+// lifecycle as the system does and prints the stand-in screen as text and the stored cards. With
+// --tap it holds a card to the phone's NFC, delivering the intent Android would, and prints both
+// again. The run ends as when the user leaves the app: paused (which saves) and destroyed.
 //
 //   AndroidHost <data folder> [--tap <number>,<MM/yy>,<name>,<label>]
 using System;
@@ -24,19 +24,24 @@ var activity = new MainActivity();
 system.CallActivityOnCreate(activity, null);
 system.CallActivityOnStart(activity);
 system.CallActivityOnResume(activity);
-Console.Write(Screen.Dump());
+Show();
 
 if (args.Length == 3)
 {
     var card = args[2].Split(',');
     Console.WriteLine($"== card tapped: {card[0]} ==");
     system.CallActivityOnNewIntent(activity, new ContactlessCard(card[0], card[1], card[2], card[3]).Tap());
-    Console.Write(Screen.Dump());
-    Console.WriteLine("== stored cards ==");
-    foreach (var stored in DependencyService.Get<ISettings>().History)
-        Console.WriteLine($"{stored.Number} {stored.ExpDate} {stored.Name} {stored.Desc}");
+    Show();
 }
 
 system.CallActivityOnPause(activity);
 system.CallActivityOnDestroy(activity);
 return 0;
+
+static void Show()
+{
+    Console.Write(Screen.Dump());
+    Console.WriteLine("== stored cards ==");
+    foreach (var stored in DependencyService.Get<ISettings>().History)
+        Console.WriteLine($"{stored.Number} {stored.ExpDate} {stored.Name} {stored.Desc}");
+}
