@@ -43,6 +43,8 @@ namespace CreditCardReader2.Tests
             Assert.True(app.Settings.UsePin);
             Assert.Equal("1234", app.Settings.Pin);
             Assert.DoesNotContain("1234", (string)Application.Current.Properties["Pin"]);
+            Application.Current.Properties["Pin"] = "bm90IGl0cyBvd24=";
+            Assert.Equal("", app.Settings.Pin);
         }
 
         [Fact]

@@ -124,15 +124,15 @@ namespace CreditCardReader2.Tests
         }
 
         [Fact]
-        public void PushNotificationShowsAnAlertOnThisDeviceOnly()
+        public async System.Threading.Tasks.Task PushNotificationShowsAnAlertOnThisDeviceOnly()
         {
             using var app = new AppRun();
             string playerId = null;
             OneSignal.Current.IdsAvailable((id, token) => playerId = id);
 
-            PushNotifications.PushNotification(Guid.NewGuid().ToString(), "Not for you").Wait();
+            await PushNotifications.PushNotification(Guid.NewGuid().ToString(), "Not for you");
             Assert.Empty(Screen.Alerts);
-            PushNotifications.PushNotification(playerId, "Your card expires soon").Wait();
+            await PushNotifications.PushNotification(playerId, "Your card expires soon");
 
             Assert.Equal(("Credit Card Reader", "Your card expires soon"), (app.Alert.Title, app.Alert.Message));
         }
