@@ -38,7 +38,8 @@ namespace AndroidStandIn
         public static bool NfcEnabled { get; set; } = true;
 
         /// <summary>
-        /// A fresh phone whose app keeps its data in the given folder.
+        /// The phone as the app starts, keeping its data in the given folder: nothing recorded
+        /// yet. Its settings (screen, NFC) stay as they are.
         /// </summary>
         public static void Reset(string dataDir)
         {
@@ -49,7 +50,6 @@ namespace AndroidStandIn
             StartedIntents.Clear();
             MobileAdsStarted = false;
             AdRequests.Clear();
-            NfcEnabled = true;
         }
     }
 

@@ -34,6 +34,7 @@ namespace CreditCardReader2.Tests
             CrossInAppBilling.ClearPurchases();
             CrossFingerprint.Enrolled = false;
             CrossPayCards.CardInFrontOfCamera = null;
+            Phone.NfcEnabled = true;
             Start();
         }
 
