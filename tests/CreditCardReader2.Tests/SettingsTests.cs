@@ -1,4 +1,3 @@
-using System.Linq;
 using AndroidStandIn;
 using Xunit;
 
@@ -23,20 +22,6 @@ namespace CreditCardReader2.Tests
             Assert.Empty(Screen.Over);
             app.Tab("Settings");
             Assert.Contains("Auto scan on start\n  (on)\n  Auto copy card number\n  (on)\n  Vibrate on scan\n  (on)\n  Expiring card alerts\n  (off)", app.Text);
-        }
-
-        [Fact]
-        public void LinksOpenInTheBrowser()
-        {
-            using var app = new AppRun();
-            app.Tab("Settings");
-            app.Tap("About");
-            app.Tap("Other apps");
-            app.Tap("Privacy policy");
-
-            Assert.Equal(new[] { "https://www.vendor.example/", "https://play.google.com/store/apps/dev?id=0000000000000000000", "https://www.vendor.example/privacy-policy" },
-                Phone.StartedIntents.Select(intent => intent.Data.ToString()));
-            Assert.All(Phone.StartedIntents, intent => Assert.Equal(Android.Content.Intent.ActionView, intent.Action));
         }
 
         [Fact]

@@ -139,7 +139,7 @@ namespace CreditCardReader2.ViewModels
         {
             try
             {
-                Device.OpenUri(new Uri("https://www.vendor.example"));
+                await Launcher.TryOpenAsync("https://www.vendor.example");
             }
             catch { }
         });
@@ -150,11 +150,11 @@ namespace CreditCardReader2.ViewModels
             {
                 if (Device.RuntimePlatform == Device.iOS)
                 {
-                    Device.OpenUri(new Uri("https://apps.apple.com/developer/id0000000000"));
+                    await Launcher.TryOpenAsync("https://apps.apple.com/developer/id0000000000");
                 }
                 else
                 {
-                    Device.OpenUri(new Uri("https://play.google.com/store/apps/dev?id=0000000000000000000"));
+                    await Launcher.TryOpenAsync("https://play.google.com/store/apps/dev?id=0000000000000000000");
                 }
             }
             catch { }
@@ -164,7 +164,7 @@ namespace CreditCardReader2.ViewModels
         {
             try
             {
-                Device.OpenUri(new Uri("https://www.vendor.example/privacy-policy"));
+                await Launcher.TryOpenAsync("https://www.vendor.example/privacy-policy");
             }
             catch { }
         });
