@@ -71,7 +71,7 @@ namespace CreditCardReader2
                             // ExpDate is read as "MM/yy" with day 01 prepended, so "05/24" parses
                             // as 1 May 2024; any other shape fails to parse and the card is
                             // skipped.
-                            bool parsed = DateTime.TryParseExact("01/" + history.ExpDate, "dd/MM/yy", null, DateTimeStyles.None, out date);
+                            bool parsed = DateTime.TryParseExact("01/" + history.ExpDate, "dd/MM/yy", CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
                             // Days counts whole days since the first of the expiry month, so a
                             // card is listed only once more than 30 days have passed from that
                             // date.

@@ -33,8 +33,18 @@ namespace Android.Gms.Ads
         {
         }
 
+        string adUnitId;
+
         public AdSize AdSize { get; set; }
-        public string AdUnitId { get; set; }
+
+        /// <summary>
+        /// As on Android, the unit id can be set only once on an ad view.
+        /// </summary>
+        public string AdUnitId
+        {
+            get => adUnitId;
+            set => adUnitId = adUnitId == null ? value : throw new Java.Lang.IllegalStateException("The ad unit ID can only be set once on AdView.");
+        }
 
         public void LoadAd(AdRequest request)
         {

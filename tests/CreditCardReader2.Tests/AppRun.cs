@@ -44,12 +44,16 @@ namespace CreditCardReader2.Tests
         public Alert Alert => Screen.Alerts.Single();
 
         /// <summary>
-        /// Leaves the app (paused, which saves) and starts it again on the same data.
+        /// Leaves the app (paused, which saves) and starts it again on the same data; a killed
+        /// app, as when the phone turns off, is not paused first.
         /// </summary>
-        public void Restart()
+        public void Restart(bool killed = false)
         {
-            system.CallActivityOnPause(Activity);
-            system.CallActivityOnDestroy(Activity);
+            if (!killed)
+            {
+                system.CallActivityOnPause(Activity);
+                system.CallActivityOnDestroy(Activity);
+            }
             Start();
         }
 

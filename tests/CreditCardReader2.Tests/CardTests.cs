@@ -78,6 +78,24 @@ namespace CreditCardReader2.Tests
         }
     
         [Fact]
+        public void OpenCardPageShowsTheLogThatATapOfItsCardBrings()
+        {
+            using var app = new AppRun();
+            app.Click("Add manually");
+            app.Type("Card number", "4111111111111111");
+            app.Type("Expiry date", "03/27");
+            app.Click("Save card");
+            OpenCard(app);
+            Assert.DoesNotContain("View card transactions", app.Text);
+
+            app.TapCard(new ContactlessCard("4111111111111111", "03/27", "DOE/JOHN", "VISA") { Log = { new ContactlessCard.LogEntry(1250, 978, new DateTime(2026, 11, 2, 14, 5, 0)) } });
+            app.Click("Save card");
+
+            Assert.Equal("CardPage", app.Top.GetType().Name);
+            Assert.Contains("View card transactions", app.Text);
+        }
+
+        [Fact]
         public void EditChangesTypeColourAndNumberAndCarriesTheTransactions()
         {
             using var app = WithScannedCard();
@@ -130,6 +148,25 @@ namespace CreditCardReader2.Tests
 
             Assert.Empty(app.Settings.History);
             Assert.Equal("ScanPage", app.Top.GetType().Name);
+        }
+
+        [Fact]
+        public void DeletingACardLeavesAnotherCardsOpenPage()
+        {
+            using var app = WithScannedCard();
+            app.TapCard(new ContactlessCard("5500000000000004", "11/28", "JANE ROE", "MASTERCARD"));
+            app.Click("Save card");
+            OpenCard(app, 0);
+            app.Back();
+            OpenCard(app, 1);
+
+            app.TapCard(new ContactlessCard("4111111111111111", "03/27", "DOE/JOHN", "VISA"));
+            app.Click("Discard");
+            app.Alert.Answer(true);
+
+            Assert.Equal("5500000000000004", Assert.Single(app.Settings.History).Number);
+            Assert.Equal("CardPage", app.Top.GetType().Name);
+            Assert.Contains("5500  0000  0000  0004", app.Text);
         }
 
         [Fact]

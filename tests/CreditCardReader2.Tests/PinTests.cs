@@ -48,6 +48,28 @@ namespace CreditCardReader2.Tests
         }
 
         [Fact]
+        public void PinTypedAfterItsConfirmationIsStored()
+        {
+            using var app = new AppRun();
+            OpenPinPage(app);
+            app.Toggle("Secure app with PIN");
+            app.Type("Confirm PIN", "1234");
+            app.Type("Enter PIN (4 digits)", "123");
+            Assert.Empty(AndroidStandIn.Screen.Alerts);
+            app.Type("Enter PIN (4 digits)", "1234");
+
+            Assert.Equal("Your pin is now set.", app.Alert.Message);
+            Assert.True(app.Settings.UsePin);
+            Assert.Equal("1234", app.Settings.Pin);
+
+            // The page opened again fills in the stored PIN without setting it anew.
+            app.Alert.Answer(true);
+            app.Back();
+            OpenPinPage(app);
+            Assert.Empty(AndroidStandIn.Screen.Alerts);
+        }
+
+        [Fact]
         public void LockPageOpensOnlyForTheRightPin()
         {
             using var app = new AppRun();

@@ -49,6 +49,8 @@ namespace CreditCardReader2.Tests
             Assert.True(Phone.MobileAdsStarted);
             Assert.Equal(new[] { "YOUR_ADMOB_AD_UNIT_ID" }, Phone.AdRequests);
             Assert.Equal(50, app.All<AdMobView>().Single().HeightRequest);
+            app.All<AdMobView>().Single().AdUnitId = "NEXT_AD_UNIT_ID";
+            Assert.Equal(new[] { "YOUR_ADMOB_AD_UNIT_ID", "NEXT_AD_UNIT_ID" }, Phone.AdRequests);
 
             app.Tab("Settings");
             app.Tap("Remove ads");

@@ -49,6 +49,20 @@ namespace CreditCardReader2.Tests
             Assert.Equal("JOHN DOE", Assert.Single(app.Settings.History).Name);
             Assert.Contains("Cardholder name: JOHN DOE\n", app.Text);
             Assert.Equal(new[] { 3f, 7f }, app.Settings.Transactions.Select(t => t.Amount));
+            app.Restart(killed: true);
+            Assert.Equal(new[] { 3f, 7f }, app.Settings.Transactions.Select(t => t.Amount));
+        }
+
+        [Fact]
+        public void CardReadWithJustAnIbanIsKnownTheSecondTime()
+        {
+            using var app = new AppRun();
+            Views.ScanPage.Instance.OnAccountRecieved(null, "JANE ROE", "11/28", "DE89370400440532013000", "GIROCARD", null);
+            app.Back();
+            Views.ScanPage.Instance.OnAccountRecieved(null, "JANE ROE", "11/28", "DE89370400440532013000", "GIROCARD", null);
+
+            Assert.Equal("DE89370400440532013000", Assert.Single(app.Settings.History).Number);
+            Assert.Equal("EditCardPage", app.Top.GetType().Name);
         }
 
         [Fact]

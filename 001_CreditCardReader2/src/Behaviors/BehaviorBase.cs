@@ -57,9 +57,10 @@ namespace CreditCardReader2.Behaviors
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
-            // The control's context always wins here, whether the change came from the control or
-            // from the behavior itself.
-            this.BindingContext = this.AssociatedObject.BindingContext;
+            // While attached, the control's context always wins here, whether the change came
+            // from the control or from the behavior itself; a detached behavior keeps its own.
+            if (this.AssociatedObject != null)
+                this.BindingContext = this.AssociatedObject.BindingContext;
         }
     }
 }

@@ -8,12 +8,16 @@ namespace CreditCardReader2.Controls
     public class AutoScaleButton : Button
     {
         private const double defaultScreenWidth = 480.0;
+        private bool scaled;
         /// <summary>
-        /// Runs on every parent set, so re-parenting scales again.
+        /// Scales on the first parent set only, so re-parenting does not scale again.
         /// </summary>
         protected override void OnParentSet()
         {
             base.OnParentSet();
+            if (scaled)
+                return;
+            scaled = true;
             FontSize *= (App.ScreenWidth / defaultScreenWidth);
             HeightRequest *= (App.ScreenWidth / defaultScreenWidth);
             MinimumHeightRequest *= (App.ScreenWidth / defaultScreenWidth);

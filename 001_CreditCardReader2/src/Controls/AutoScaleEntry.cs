@@ -8,9 +8,13 @@ namespace CreditCardReader2.Controls
     public class AutoScaleEntry : Entry
     {
         private const double defaultScreenWidth = 480.0;
+        private bool scaled;
         protected override void OnParentSet()
         {
             base.OnParentSet();                        
+            if (scaled)
+                return;
+            scaled = true;
             FontSize *= (App.ScreenWidth / defaultScreenWidth);                        
         }
     }

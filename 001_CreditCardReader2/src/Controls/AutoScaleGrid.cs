@@ -9,9 +9,13 @@ namespace CreditCardReader2.Controls
     public class AutoScaleGrid : Grid
     {
         private const double defaultScreenWidth = 480.0;
+        private bool scaled;
         protected override void OnParentSet()
         {
             base.OnParentSet();
+            if (scaled)
+                return;
+            scaled = true;
             Margin = new Thickness(Margin.Left * (App.ScreenWidth / defaultScreenWidth), Margin.Top * (App.ScreenWidth / defaultScreenWidth), Margin.Right * (App.ScreenWidth / defaultScreenWidth), Margin.Bottom * (App.ScreenWidth / defaultScreenWidth));
         }
     }

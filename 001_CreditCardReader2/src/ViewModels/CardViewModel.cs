@@ -14,6 +14,7 @@ namespace CreditCardReader2.ViewModels
     public class CardViewModel : BaseViewModel
     {
         string itemId;
+        string id;
 
         string text;
         string description;
@@ -49,13 +50,27 @@ namespace CreditCardReader2.ViewModels
 		/// <summary>
 		/// Reloads the shown card after a settings change, but only once an ItemId has been set.
 		/// </summary>
-		void Settings_SettingsChanged(object sender, EventArgs e)
+		internal void Settings_SettingsChanged(object sender, EventArgs e)
 		{
 			if (!string.IsNullOrEmpty(itemId))
 				LoadItemId(itemId);
 		}
 
-		public string Id { get; set; }
+		/// <summary>
+		/// Notified on every load, as the grouped number and the transactions flag are read from
+		/// it and the log may have changed while the number did not.
+		/// </summary>
+		public string Id
+		{
+			get { return id; }
+			set
+			{
+				id = value;
+				OnPropertyChanged();
+				OnPropertyChanged(nameof(IdWithSpaces));
+				OnPropertyChanged(nameof(HasTransactions));
+			}
+		}
 		/// <summary>
 		/// Groups the number in blocks of four separated by two spaces, with any remainder
 		/// appended. Example: "1234567890" gives "1234  5678  90". Numbers shorter than four

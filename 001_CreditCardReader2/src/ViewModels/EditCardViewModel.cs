@@ -506,20 +506,21 @@ namespace CreditCardReader2.ViewModels
             try
             {
                 // Colour and brand are saved as their description strings, not file names, so
-                // SetColor and SetCardType can map them back on load.
+                // SetColor and SetCardType can map them back on load. Pipes separate the stored
+                // fields, so they are removed from what was typed, as from a scanned card.
                 var card = new Card
                 {
                     Id = this.Id,
-                    Number = this.card,
-                    Name = this.name,
-                    ExpDate = this.expDate,
+                    Number = this.card?.Replace("|", ""),
+                    Name = this.name?.Replace("|", ""),
+                    ExpDate = this.expDate?.Replace("|", ""),
                     Desc = typeDescription,
-                    UserDesc = this.userDesc,
-                    Emergency = this.emergency,
+                    UserDesc = this.userDesc?.Replace("|", ""),
+                    Emergency = this.emergency?.Replace("|", ""),
                     Color = this.colorDescription,
-                    CVC = this.cvc,
-                    Pin = this.pin,
-                    Notes = this.notes
+                    CVC = this.cvc?.Replace("|", ""),
+                    Pin = this.pin?.Replace("|", ""),
+                    Notes = this.notes?.Replace("|", "")
                 };
 
                 await DataStore.UpdateItemAsync(card);

@@ -69,10 +69,26 @@ namespace CreditCardReader2.ViewModels
             get => pin;
             set
             {
-                // There is no equality check and no save here. Saving is triggered only by
-                // IsEnabled or ConfirmPin.
+                // As in ConfirmPin, the same value returns early so a binding write-back does not
+                // repeat the save and alert. The confirmation may be typed first, so a
+                // four-character PIN is checked against it and saved here too.
+                if (pin == value)
+                    return;
                 pin = value;
                 OnPropertyChanged(nameof(Pin));
+                if (usePin && !String.IsNullOrEmpty(confirmPin) && pin?.Length == 4)
+                {
+                    if (pin == confirmPin)
+                    {
+                        settings.Pin = pin;
+                        settings.UsePin = true;
+                        Shell.Current.DisplayAlert("Pin setup", "Your pin is now set.", "OK");
+                    }
+                    else
+                    {
+                        Shell.Current.DisplayAlert("Error", "Your pin does not match confirm pin.", "OK");
+                    }
+                }
             }
         }
 

@@ -33,7 +33,7 @@ namespace CreditCardReader2.Views
                     if (card1.ExpDate != null)
                     {
                         DateTime result;
-                        if (DateTime.TryParseExact("01/" + card1.ExpDate, "dd/MM/yy", null,
+                        if (DateTime.TryParseExact("01/" + card1.ExpDate, "dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture,
                                        System.Globalization.DateTimeStyles.None, out result))
                         {
                             if (DateTime.Now.Subtract(result).Days > 30)
@@ -209,16 +209,16 @@ namespace CreditCardReader2.Views
                     var histories = settings.History;
                     foreach (var item in histories)
                     {
-                        // The match uses the cleaned ccNumber only. A card read with just an IBAN
-                        // has a null or empty ccNumber, so it never matches a stored card and is
-                        // added again as a new entry.
-                        if (item.Number != null && item.Number == ccNumber)
+                        // The match uses the key a card is stored under: the cleaned ccNumber,
+                        // or the IBAN for a card read with just an IBAN.
+                        if (item.Number != null && item.Number == (String.IsNullOrEmpty(ccNumber) ? iban : ccNumber))
                         {
 
-                            // For a known card, only its transaction log is replaced. The stored
-                            // card fields stay as they were, and the editor opens with those saved
-                            // values.
+                            // For a known card, only its transaction log is replaced and saved. The
+                            // stored card fields stay as they were, and the editor opens with those
+                            // saved values.
                             SaveTransactions(ccNumber, iban, records);
+                            await settings.SaveSettings();
                             Device.BeginInvokeOnMainThread(() =>
                             {
                                 try

@@ -27,11 +27,10 @@ namespace CreditCardReader2.Droid.Services
 
                 Currency = parts[2];
 
+                // A field that does not parse keeps the current time.
                 var dt = DateTime.Now;
-                DateTime.TryParse(parts[3], out dt);
-                Date = dt;
-                DateTime.TryParse(parts[4], out dt);
-                Time = dt;
+                Date = DateTime.TryParse(parts[3], out var date) ? date : dt;
+                Time = DateTime.TryParse(parts[4], out var time) ? time : dt;
             }
             catch { }
 

@@ -20,7 +20,6 @@ namespace CreditCardReader.Droid.Renderers
 		protected override void OnElementChanged(ElementChangedEventArgs<Controls.AdMobView> e)
         {
             base.OnElementChanged(e);
-            base.OnElementChanged(e);
 
             if (e.NewElement != null && Control == null)
             {
@@ -66,8 +65,9 @@ namespace CreditCardReader.Droid.Renderers
 
             if (e.PropertyName == "AdUnitId")
             {
-                // Keeps the native unit id in step when the bound value changes after creation.
-                Control.AdUnitId = Element.AdUnitId;
+                // A native ad view takes its unit id only once, so a bound value that changes after
+                // creation gets a new ad view with that id.
+                SetNativeControl(CreateAdView());
             }
         }
 
